@@ -1,4 +1,5 @@
 using EvdeVik.Properties;
+using EvdeVik_Service;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1236,6 +1237,7 @@ namespace EvdeVik
             this.cBInstalUninstall.TabIndex = 8;
             this.cBInstalUninstall.Text = "Install";
             this.cBInstalUninstall.UseVisualStyleBackColor = true;
+            this.cBInstalUninstall.Click += new System.EventHandler(this.cBInstalUninstall_Click);
             // 
             // cBUpdateInterval
             // 
