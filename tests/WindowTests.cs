@@ -1,0 +1,103 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using EvdeVik.Properties;
+using Xunit;
+
+namespace EvdeVik.Tests
+{
+    public class WindowTests : System.IDisposable
+    {
+        static readonly string CfgPath = Path.Combine(Window.Folder, "EvdeVik.cfg");
+        static readonly string[] DiskLines =
+        {
+            "465.76 GB - WDC WD5000AAKX-08U6AA0|WD-WCC2EH123456",
+            "232.89 GB - Samsung SSD 860 EVO 250GB|S3YJNB0K412345A",
+            "931.51 GB - ST1000DM010-2EP102|Z9A0QW7X",
+        };
+
+        public WindowTests() { File.Delete(CfgPath); }
+        public void Dispose() { File.Delete(CfgPath); }
+
+        [Fact]
+        public void T1_OpenListsTheDisksInWmiOrderAndTheBuiltInIntervals() { Window.Run(nameof(OpenLists)); }
+
+        static void OpenLists()
+        {
+            using (HDDInfo form = new HDDInfo())
+            {
+                Assert.Equal(DiskLines, Window.Control<CheckedListBox>(form, "cLBHDDs").Items.Cast<string>());
+                ComboBox intervals = Window.Control<ComboBox>(form, "cBUpdateInterval");
+                Assert.Equal(new[] { "30", "60", "240", "480", "720", "1440" }, intervals.Items.Cast<string>());
+                Assert.Equal("1440", intervals.SelectedItem);
+                Assert.Equal("Not Installed", Window.Control<Label>(form, "lblServiceStatus").Text);
+            }
+        }
+
+        [Fact]
+        public void T2_SaveWritesTheCheckedDisksForTheServiceOnlyWithAnAccountKey() { Window.Run(nameof(SaveWritesCfg)); }
+
+        static void SaveWritesCfg()
+        {
+            using (HDDInfo form = new HDDInfo())
+            {
+                CheckedListBox disks = Window.Control<CheckedListBox>(form, "cLBHDDs");
+                disks.SetItemChecked(0, true);
+                disks.SetItemChecked(2, true);
+                Assert.False(form.SaveInputData());
+                Assert.Equal(new[] { "Mandatory field missing" }, Window.Messages);
+                Assert.False(File.Exists(CfgPath));
+
+                Window.Control<TextBox>(form, "tBAcctKey").Text = "KEY-2";
+                Assert.True(form.SaveInputData());
+                EvdeVik_Service.EvdeVik service = new EvdeVik_Service.EvdeVik();
+                Assert.Equal(new[] { 0, 2 }, service.localDrives.Keys);
+                Assert.Equal(new[] { "WD-WCC2EH123456", "Z9A0QW7X" }, service.localDrives.Values.Select(d => d.Serial));
+                Assert.All(service.localDrives.Values, d => Assert.Equal("KEY-2", d.AcctKey));
+                Assert.All(service.localDrives.Values, d => Assert.Equal(1440, d.UpdateInt));
+            }
+        }
+
+        [Fact]
+        public void T5_CopyPutsTheLineUnderThePointerOnTheClipboard() { Window.Run(nameof(CopyLine)); }
+
+        static void CopyLine()
+        {
+            using (HDDInfo form = new HDDInfo())
+            {
+                form.Show();
+                CheckedListBox disks = Window.Control<CheckedListBox>(form, "cLBHDDs");
+                System.Drawing.Rectangle line = disks.GetItemRectangle(1);
+                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(disks, new object[] { new MouseEventArgs(MouseButtons.Right, 1, line.X + 5, line.Y + 2, 0) });
+                Window.Control<ToolStripMenuItem>(form, "copyToolStripMenuItem").PerformClick();
+                Assert.Equal(DiskLines[1], Clipboard.GetText());
+            }
+        }
+
+        [Fact]
+        public void T6_ClosingRemembersTheFieldsAndTheCheckedDisks() { Window.Run(nameof(CloseRemembers)); }
+
+        static void CloseRemembers()
+        {
+            HDDInfo form = new HDDInfo();
+            form.Show();
+            Window.Control<TextBox>(form, "tBAcctKey").Text = "KEY-6";
+            Window.Control<TextBox>(form, "tBIP").Text = "10.1.2.3";
+            Window.Control<ComboBox>(form, "cBUpdateInterval").SelectedItem = "60";
+            Window.Control<CheckedListBox>(form, "cLBHDDs").SetItemChecked(1, true);
+            Window.Control<CheckedListBox>(form, "cLBHDDs").SetItemChecked(2, true);
+            form.Close();
+
+            Settings.Default.Reload();
+            Assert.Equal(60, Settings.Default.UpdateInt);
+            using (HDDInfo again = new HDDInfo())
+            {
+                Assert.Equal(new[] { 1, 2 }, Window.Control<CheckedListBox>(again, "cLBHDDs").CheckedIndices.Cast<int>());
+                Assert.Equal("KEY-6", Window.Control<TextBox>(again, "tBAcctKey").Text);
+                Assert.Equal("10.1.2.3", Window.Control<TextBox>(again, "tBIP").Text);
+                Assert.Equal("60", Window.Control<ComboBox>(again, "cBUpdateInterval").SelectedItem);
+            }
+        }
+    }
+}
