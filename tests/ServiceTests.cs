@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Configuration.Install;
 using System.Runtime.Serialization.Json;
+using System.ServiceProcess;
 using EvdeVik_Service;
 using Xunit;
 
@@ -40,6 +42,26 @@ namespace EvdeVik.Tests
 
             File.Delete(CfgPath);
             Assert.Null(new EvdeVik_Service.EvdeVik().localDrives);
+        }
+
+        [Fact]
+        public void S3_InstallingRegistersAndStartsTheServiceAndUninstallingRemovesIt()
+        {
+            AssemblyInstaller installer = new AssemblyInstaller(Path.Combine(Window.Folder, "EvdeVik Service.exe"), null) { UseNewContext = true };
+            installer.Install(null);
+            installer.Commit(null);
+            try
+            {
+                using (ServiceController controller = new ServiceController("EvdeVik"))
+                {
+                    Assert.Equal(ServiceControllerStatus.Running, controller.Status);
+                    string process = "/proc/" + File.ReadAllLines(Path.Combine(Environment.GetEnvironmentVariable("SCM_DIR"), "EvdeVik"))[1];
+                    installer.Uninstall(null);
+                    Assert.Throws<InvalidOperationException>(() => controller.Status);
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => !Directory.Exists(process), 5000));
+                }
+            }
+            finally { Window.RemoveService(); }
         }
     }
 }

@@ -16,6 +16,25 @@ namespace EvdeVik.Tests
     static class Window
     {
         internal static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+        static readonly string Stubs = System.IO.Path.GetFullPath(System.IO.Path.Combine(Folder, "../../../../stubs"));
+
+        /// <summary>Services are registered in a folder of the tests' own, and stubs/sc is on the path.</summary>
+        static Window()
+        {
+            Environment.SetEnvironmentVariable("SCM_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "evdevik-tests-scm"));
+            Environment.SetEnvironmentVariable("PATH", Stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
+        }
+
+        /// <summary>Ends the service's process and removes it, as "sc delete" does.</summary>
+        internal static void RemoveService()
+        {
+            Process.Start(new ProcessStartInfo(System.IO.Path.Combine(Stubs, "sc"), "delete EvdeVik") { UseShellExecute = false, RedirectStandardOutput = true }).WaitForExit();
+        }
+
+        internal static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+        }
         /// <summary>Captions of the message boxes that the scenario closed.</summary>
         internal static readonly List<string> Messages = new List<string>();
 

@@ -17,7 +17,7 @@ namespace EvdeVik.Tests
         };
 
         public WindowTests() { File.Delete(CfgPath); }
-        public void Dispose() { File.Delete(CfgPath); }
+        public void Dispose() { File.Delete(CfgPath); Window.RemoveService(); }
 
         [Fact]
         public void T1_OpenListsTheDisksInWmiOrderAndTheBuiltInIntervals() { Window.Run(nameof(OpenLists)); }
@@ -35,7 +35,7 @@ namespace EvdeVik.Tests
         }
 
         [Fact]
-        public void T2_SaveWritesTheCheckedDisksForTheServiceOnlyWithAnAccountKey() { Window.Run(nameof(SaveWritesCfg)); }
+        public void T2_SaveWritesTheCheckedDisksForTheServiceOnlyWithAnAccountKeyAndInstallsItWhenTicked() { Window.Run(nameof(SaveWritesCfg)); }
 
         static void SaveWritesCfg()
         {
@@ -55,6 +55,49 @@ namespace EvdeVik.Tests
                 Assert.Equal(new[] { "WD-WCC2EH123456", "Z9A0QW7X" }, service.localDrives.Values.Select(d => d.Serial));
                 Assert.All(service.localDrives.Values, d => Assert.Equal("KEY-2", d.AcctKey));
                 Assert.All(service.localDrives.Values, d => Assert.Equal(1440, d.UpdateInt));
+
+                form.Show();
+                Window.Control<CheckBox>(form, "cBInstalUninstall").Checked = true;
+                Window.Control<Button>(form, "btnSave").PerformClick();
+                Assert.Equal("Running", Window.Control<Label>(form, "lblServiceStatus").Text);
+                Assert.Equal("Uninstall", Window.Control<CheckBox>(form, "cBInstalUninstall").Text);
+            }
+        }
+
+        [Fact]
+        public void T3_StartStopInstallsAndStartsAMissingServiceThenStopsIt() { Window.Run(nameof(StartStop)); }
+
+        static void StartStop()
+        {
+            using (HDDInfo form = new HDDInfo())
+            {
+                form.Show();
+                Button button = Window.Control<Button>(form, "btnStartStop");
+                Label status = Window.Control<Label>(form, "lblServiceStatus");
+                button.PerformClick();
+                Assert.Equal(new[] { "Running", "Stop" }, new[] { status.Text, button.Text });
+                button.PerformClick();
+                Assert.Equal(new[] { "Stopped", "Start" }, new[] { status.Text, button.Text });
+            }
+        }
+
+        [Fact]
+        public void T4_TheInstallBoxInstallsAndStartsTheServiceThenUninstallsIt() { Window.Run(nameof(InstallBox)); }
+
+        static void InstallBox()
+        {
+            using (HDDInfo form = new HDDInfo())
+            {
+                form.Show();
+                Window.Control<TextBox>(form, "tBAcctKey").Text = "KEY-4";
+                Window.Control<CheckedListBox>(form, "cLBHDDs").SetItemChecked(1, true);
+                CheckBox box = Window.Control<CheckBox>(form, "cBInstalUninstall");
+                Label status = Window.Control<Label>(form, "lblServiceStatus");
+                Window.Click(box);
+                Assert.Equal(new[] { "Running", "Uninstall" }, new[] { status.Text, box.Text });
+                Assert.True(File.Exists(CfgPath));
+                Window.Click(box);
+                Assert.Equal(new[] { "Not Installed", "Install" }, new[] { status.Text, box.Text });
             }
         }
 
