@@ -35,6 +35,22 @@ namespace EvdeVik.Tests
         }
 
         [Fact]
+        public void T1_TheIntervalsAreTheServersWithTheLastSelected()
+        {
+            using (new Listener("[1,30,60]")) Window.Run(nameof(ServerIntervals));
+        }
+
+        static void ServerIntervals()
+        {
+            using (HDDInfo form = new HDDInfo())
+            {
+                ComboBox intervals = Window.Control<ComboBox>(form, "cBUpdateInterval");
+                Assert.Equal(new[] { "1", "30", "60" }, intervals.Items.Cast<string>());
+                Assert.Equal("60", intervals.SelectedItem);
+            }
+        }
+
+        [Fact]
         public void T2_SaveWritesTheCheckedDisksForTheServiceOnlyWithAnAccountKeyAndInstallsItWhenTicked() { Window.Run(nameof(SaveWritesCfg)); }
 
         static void SaveWritesCfg()

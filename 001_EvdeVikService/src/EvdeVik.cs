@@ -265,7 +265,7 @@ namespace EvdeVik_Service
                 // Nothing is posted unless at least one configured drive matched installed
                 // hardware.
                 if (mappedDrives != null && mappedDrives.Count > 0)
-                    postJSON(mappedDrives, "https://www.disk-health-reports.example/api/index.php");
+                    postJSON(mappedDrives, System.Configuration.ConfigurationManager.AppSettings["ReportURL"]);
 
                 EventLog.WriteEntry("EvdeVik finished checking the disks and submitting the data",
                                     System.Diagnostics.EventLogEntryType.Information,

@@ -55,7 +55,7 @@ namespace EvdeVik
         internal string filePath = Application.StartupPath + @"\EvdeVik Service.exe";
         private ContextMenuStrip cMScheckListMenu;
         private ToolStripMenuItem copyToolStripMenuItem;
-        private string _updateValuesURL = "https://www.diskwatch.example/api/freq.php?q=timestamp";
+        private string _updateValuesURL = System.Configuration.ConfigurationManager.AppSettings["UpdateValuesURL"];
 
         public HDDInfo()
         {
