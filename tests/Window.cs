@@ -35,6 +35,7 @@ namespace EvdeVik.Tests
         {
             typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
         }
+
         /// <summary>Captions of the message boxes that the scenario closed.</summary>
         internal static readonly List<string> Messages = new List<string>();
 
