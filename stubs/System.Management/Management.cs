@@ -18,8 +18,7 @@ namespace System.Management
 
     public class ManagementScope
     {
-        public ManagementScope(string path) { Path = path; }
-        public string Path { get; private set; }
+        public ManagementScope(string path) { }
     }
 
     public class ObjectQuery
@@ -33,7 +32,6 @@ namespace System.Management
         public ManagementObjectSearcher(string queryString)
         {
             Query = new ObjectQuery(queryString);
-            Scope = new ManagementScope(@"\\.\root\cimv2");
         }
 
         public ManagementScope Scope { get; set; }
