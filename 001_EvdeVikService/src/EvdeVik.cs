@@ -144,7 +144,7 @@ namespace EvdeVik_Service
 
                     ManagementObjectSearcher searcher;
                     searcher = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive");
-                    searcher.Scope = new ManagementScope(@"\\root\wmi");
+                    searcher.Scope = new ManagementScope(@"\\.\root\wmi");
 
                     try
                     {

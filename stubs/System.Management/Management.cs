@@ -18,7 +18,8 @@ namespace System.Management
 
     public class ManagementScope
     {
-        public ManagementScope(string path) { }
+        public ManagementScope(string path) { Path = path; }
+        internal string Path { get; private set; }
     }
 
     public class ObjectQuery
@@ -39,6 +40,10 @@ namespace System.Management
 
         public ManagementObjectCollection Get()
         {
+            // A scope "\\server\namespace" connects to that machine; any but this one is out of reach.
+            Match server = Regex.Match(Scope == null ? "" : Scope.Path, @"^\\\\([^\\]+)");
+            if (server.Success && !new[] { ".", "localhost", Environment.MachineName }.Contains(server.Groups[1].Value, StringComparer.OrdinalIgnoreCase))
+                throw new System.Runtime.InteropServices.COMException("The RPC server is unavailable.", unchecked((int)0x800706BA));
             Match from = Regex.Match(Query.QueryString, @"\bFROM\s+(\w+)", RegexOptions.IgnoreCase);
             string dataPath = Environment.GetEnvironmentVariable("WMI_DATA");
             if (string.IsNullOrEmpty(dataPath) || !File.Exists(dataPath))
