@@ -65,6 +65,11 @@ namespace EvdeVik.Tests
             foreach (string smart in withoutSmart.Properties().Select(c => c.Name).Where(c => c.StartsWith("MSStorage")).ToList()) withoutSmart.Remove(smart);
             File.WriteAllText(Path.Combine(Window.Folder, "no-smart.json"), withoutSmart.ToString());
             Assert.Equal(JTokenType.Null, CheckOnce("no-smart.json")["1"]["IsOK"].Type);
+
+            JObject noSerial = JObject.Parse(File.ReadAllText(Path.Combine(Window.Folder, "disks.json")));
+            noSerial["Win32_PhysicalMedia"][0]["SerialNumber"] = JValue.CreateNull();
+            File.WriteAllText(Path.Combine(Window.Folder, "no-serial.json"), noSerial.ToString());
+            Assert.False((bool)CheckOnce("no-serial.json")["1"]["IsOK"]);
         }
 
         /// <summary>Where the service writes it: its base folder's path followed by the name.</summary>

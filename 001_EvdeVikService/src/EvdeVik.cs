@@ -280,8 +280,8 @@ namespace EvdeVik_Service
         }
 
         /// <summary>
-        /// Maps hardware enumeration position to configured serial. A null SerialNumber throws
-        /// NullReferenceException, which is not caught here.
+        /// Maps hardware enumeration position to configured serial. A null SerialNumber reads as
+        /// "None", as the window lists it.
         /// </summary>
         internal System.Collections.Hashtable createMappingsList(System.Collections.Generic.Dictionary<int, HddData> drives)
         {
@@ -296,7 +296,7 @@ namespace EvdeVik_Service
                     {
                         // Configured serials must match the trimmed WMI value exactly and
                         // case-sensitively.
-                        if (drive.Value.Serial.Equals(queryObj["SerialNumber"].ToString().Trim()))
+                        if (drive.Value.Serial.Equals(queryObj["SerialNumber"] == null ? "None" : queryObj["SerialNumber"].ToString().Trim()))
                         {
                             indexMap.Add(idx, drive.Value.Serial);
                             break;
@@ -311,8 +311,8 @@ namespace EvdeVik_Service
             }
             catch (ManagementException e)
             {
-                Console.WriteLine("An error occurred while querying for WMI data: " + e.Message
-                                  + System.Environment.NewLine + e.StackTrace, System.Diagnostics.EventLogEntryType.Warning);
+                EventLog.WriteEntry("An error occurred while querying for WMI data: " + e.Message
+                                    + System.Environment.NewLine + e.StackTrace, System.Diagnostics.EventLogEntryType.Warning);
             }
             return indexMap;
         }
