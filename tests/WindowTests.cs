@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using EvdeVik.Properties;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace EvdeVik.Tests
@@ -20,7 +21,20 @@ namespace EvdeVik.Tests
         public void Dispose() { File.Delete(CfgPath); Window.RemoveService(); }
 
         [Fact]
-        public void T1_OpenListsTheDisksInWmiOrderAndTheBuiltInIntervals() { Window.Run(nameof(OpenLists)); }
+        public void T1_OpenListsTheDisksInWmiOrderAndTheBuiltInIntervals()
+        {
+            Window.Run(nameof(OpenLists));
+            Window.Run(nameof(OpenListsACardReader), CardReader());
+        }
+
+        /// <summary>The disks and a card reader with no medium: no Size, and no Win32_PhysicalMedia row.</summary>
+        static string CardReader()
+        {
+            JObject disks = JObject.Parse(File.ReadAllText(Path.Combine(Window.Folder, "disks.json")));
+            ((JArray)disks["Win32_DiskDrive"]).Add(new JObject { { "DeviceId", @"\\.\PHYSICALDRIVE3" }, { "Model", "Generic- SD/MMC USB Device" }, { "InterfaceType", "USB" } });
+            File.WriteAllText(Path.Combine(Window.Folder, "card-reader.json"), disks.ToString());
+            return "card-reader.json";
+        }
 
         static void OpenLists()
         {
@@ -32,6 +46,12 @@ namespace EvdeVik.Tests
                 Assert.Equal("1440", intervals.SelectedItem);
                 Assert.Equal("Not Installed", Window.Control<Label>(form, "lblServiceStatus").Text);
             }
+        }
+
+        static void OpenListsACardReader()
+        {
+            using (HDDInfo form = new HDDInfo())
+                Assert.Equal(DiskLines.Concat(new[] { "0 GB - Generic- SD/MMC USB Device" }), Window.Control<CheckedListBox>(form, "cLBHDDs").Items.Cast<string>());
         }
 
         [Fact]
@@ -51,7 +71,23 @@ namespace EvdeVik.Tests
         }
 
         [Fact]
-        public void T2_SaveWritesTheCheckedDisksForTheServiceOnlyWithAnAccountKeyAndInstallsItWhenTicked() { Window.Run(nameof(SaveWritesCfg)); }
+        public void T2_SaveWritesTheCheckedDisksForTheServiceOnlyWithAnAccountKeyAndInstallsItWhenTicked()
+        {
+            Window.Run(nameof(SaveWritesCfg));
+            Window.Run(nameof(SaveLeavesOutTheCardReader), CardReader());
+        }
+
+        static void SaveLeavesOutTheCardReader()
+        {
+            using (HDDInfo form = new HDDInfo())
+            {
+                Window.Control<TextBox>(form, "tBAcctKey").Text = "KEY-2";
+                Window.Control<CheckedListBox>(form, "cLBHDDs").SetItemChecked(1, true);
+                Window.Control<CheckedListBox>(form, "cLBHDDs").SetItemChecked(3, true);
+                Assert.True(form.SaveInputData());
+                Assert.Equal(new[] { 1 }, new EvdeVik_Service.EvdeVik().localDrives.Keys);
+            }
+        }
 
         static void SaveWritesCfg()
         {

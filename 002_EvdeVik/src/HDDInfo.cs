@@ -174,11 +174,11 @@ namespace EvdeVik
                     // DeviceId with its backslashes removed, e.g. "\\.\PHYSICALDRIVE0" becomes
                     // ".PHYSICALDRIVE0".
                     driveData.ID = moItem["DeviceId"].ToString().Replace("\\", "").Trim();
-                    driveData.Model = moItem["Model"].ToString().Trim();
+                    driveData.Model = Convert.ToString(moItem["Model"]).Trim();
                     driveData.Type = moItem["InterfaceType"].ToString().Trim();
                     double bytes = 0.0;
-                    // An unparsable Size leaves bytes at 0, so the drive shows as 0 GB.
-                    double.TryParse(moItem["Size"].ToString().Trim(), out bytes);
+                    // An unparsable or missing Size leaves bytes at 0, so the drive shows as 0 GB.
+                    double.TryParse(Convert.ToString(moItem["Size"]).Trim(), out bytes);
                     // Size is in binary gigabytes, rounded to two places: 500107862016 bytes /
                     // 1073741824 = 465.76.
                     driveData.Size = Math.Round(ConvertSize(bytes, "GB"), 2);
@@ -454,7 +454,7 @@ namespace EvdeVik
                                     // Serials are compared upper-cased here, unlike the exact
                                     // match used when restoring and saving settings. Only the
                                     // first drive with a matching serial is taken.
-                                    if (pair.Value.Serial.ToUpper().Equals(serial))
+                                    if (pair.Value.Serial != null && pair.Value.Serial.ToUpper().Equals(serial))
                                     {
                                         // These assignments change the LocalHddData objects held
                                         // in localDrives, so the values also reach the Drives
