@@ -358,7 +358,7 @@ namespace EvdeVik
                             lblServiceStatus.Text = "Stopped";
                             lblServiceStatus.ForeColor = System.Drawing.Color.Red;
                             Application.DoEvents();
-                            StartService();
+                            if (!StartService()) return;
                             btnStartStop.Text = "Stop";
                             lblServiceStatus.Text = "Running";
                             lblServiceStatus.ForeColor = System.Drawing.Color.Green;
@@ -685,9 +685,13 @@ namespace EvdeVik
                         return true;
                     }
                     else
+                    {
+                        cBInstalUninstall.Enabled = true;
                         return false;
+                    }
                 }
             }
+            cBInstalUninstall.Enabled = true;
             return false;
         }
 
