@@ -527,11 +527,6 @@ namespace EvdeVik
         /// </summary>
         private bool installAndStartTheService()
         {
-
-            string batchFilesPath = string.Empty;
-            string batchFilePrefix = string.Empty;
-
-            string prefixCommand = string.Empty;
             string binDir = string.Empty;
 
 
@@ -764,11 +759,6 @@ namespace EvdeVik
         {
             try
             {
-
-                string batchFilesPath = string.Empty;
-                string batchFilePrefix = string.Empty;
-
-                string prefixCommand = string.Empty;
                 string binDir = string.Empty;
 
                 // On 64-bit Windows, SysWOW64 holds the 32-bit cmd.exe; System32 is used
