@@ -407,7 +407,7 @@ namespace EvdeVik
                 req.ContentType = "application/json; charset=utf-8";
 
                 string result = null;
-                using (var sr = new StreamReader(((HttpWebResponse)req.GetResponse()).GetResponseStream()))
+                using (var sr = new StreamReader(req.GetResponse().GetResponseStream()))
                 {
                     result = sr.ReadToEnd();
                 }

@@ -338,9 +338,9 @@ namespace EvdeVik_Service
 
                 // If the request fails, response stays empty and the log below still records the
                 // submission with an empty response.
-                using (var streamReader = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()))
+                using (var streamReader = new StreamReader(httpWebRequest.GetResponse().GetResponseStream()))
                 {
-                    response = streamReader.ReadToEnd().ToString();
+                    response = streamReader.ReadToEnd();
                 }
             }
             catch (WebException ex)
